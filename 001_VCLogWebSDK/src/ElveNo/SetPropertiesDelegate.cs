@@ -1,0 +1,4 @@
+namespace ElveNo
+{
+	public delegate void SetPropertiesDelegate(JsonObject property);
+}

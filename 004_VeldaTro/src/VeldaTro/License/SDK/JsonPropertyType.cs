@@ -1,0 +1,18 @@
+using System;
+using VeldaTro.Utils;
+
+namespace VeldaTro.License.SDK
+{
+    /// <summary>
+    /// Json value type
+    /// </summary>
+    public enum JsonPropertyType
+    {
+        String,
+        Object,
+        Array,
+        Number,
+        Bool,
+        Null,
+    }
+}
