@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.ServiceModel;
-using ElveNo.Model;
+using VCLogWebSDK.Model;
 
-namespace ElveNo
+namespace VCLogWebSDK
 {
 	#region IVCLogService
 	[ServiceContract(Namespace = "http://www.recsvc.example/")]

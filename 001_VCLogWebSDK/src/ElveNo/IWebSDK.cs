@@ -1,8 +1,8 @@
-using ElveNo.Model;
+using VCLogWebSDK.Model;
 using System.ServiceModel;
 using System.Collections.Generic;
 
-namespace ElveNo
+namespace VCLogWebSDK
 {
 	//录音结束事件
 	#region IRecordingStoppedEvent

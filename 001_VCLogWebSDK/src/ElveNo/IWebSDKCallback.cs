@@ -1,6 +1,6 @@
 using System.ServiceModel;
 
-namespace ElveNo
+namespace VCLogWebSDK
 {
 	/// <summary>
 	/// WebSDK客户端事件回调

@@ -1,6 +1,6 @@
 using System;
 
-namespace ElveNo
+namespace VCLogWebSDK
 {
 	public enum JsonPropertyType
 	{

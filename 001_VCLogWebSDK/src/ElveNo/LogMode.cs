@@ -1,6 +1,6 @@
 using System;
 
-namespace ElveNo
+namespace VCLogWebSDK
 {
 	[Flags]
 	public enum LogMode

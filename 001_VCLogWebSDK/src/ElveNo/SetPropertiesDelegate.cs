@@ -1,4 +1,4 @@
-namespace ElveNo
+namespace VCLogWebSDK
 {
 	public delegate void SetPropertiesDelegate(JsonObject property);
 }

@@ -1,8 +1,8 @@
 using System;
-using ElveNo.Model;
+using VCLogWebSDK.Model;
 using System.ServiceModel;
 
-namespace ElveNo
+namespace VCLogWebSDK
 {
 	[ServiceContract(Namespace="http://www.callrec.example/", CallbackContract=typeof(IWebSDKCallback))]
 	public interface IWebSDK3

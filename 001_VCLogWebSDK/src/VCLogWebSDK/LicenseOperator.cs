@@ -154,7 +154,7 @@ namespace VCLogWebSDK
             License lic0 = new License();
             lic0.Name = "VCLog WebSDK";
             lic0.Type = LicType.Accumulate;
-            lic0.DataType = LicDataType.Int;
+            lic0.DataType = LicDataType.Numeric;
             lic0.RequestValue = int.MaxValue;
             lic0.Value = 0;
             liclist.Add(lic0);

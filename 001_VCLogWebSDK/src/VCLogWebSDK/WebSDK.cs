@@ -16,7 +16,6 @@ using System.Threading;
 using System.Configuration;
 using System.Configuration.Install;
 
-using VLLicSDK;
 using VCLogWebSDKCommon;
 using VCLogWebSDK.Model;
 
@@ -758,7 +757,7 @@ namespace VCLogWebSDK
                                 continue;
                             }
                             string value;
-                            if (field.Type != FieldType.Number)
+                            if (field.Type != FieldType.Numeric)
                             {
                                 value = "'" + field.Value.ToString().Replace("'", "''") + "'";
                             }
@@ -1380,7 +1379,7 @@ namespace VCLogWebSDK
                         string strTempSql = string.Empty;
                         string key = field.Key;
                         string value = field.Value.ToString();
-                        if (field.Type == FieldType.Number)
+                        if (field.Type == FieldType.Numeric)
                         {
                             strTempSql = string.Format("{0}={1}", key, ToSqlLiteral(field.Value));
                         }

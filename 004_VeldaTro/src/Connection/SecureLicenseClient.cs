@@ -7,7 +7,7 @@ using System.Security.Cryptography.X509Certificates;
 
 using System.Runtime.Remoting.Messaging;
 using StringLookup;
-using PayloadCipher;
+using VCLogWebSDK;
 using VeldaTro.License.SDK;
 
 
@@ -132,7 +132,7 @@ namespace Connection
                 if (mbEncryptEnabled)
                 {
                     loginHeader.State = (0x01 << 2);
-                    sendBuf = Crypto.Encrypt(p_json);
+                    sendBuf = CryptoHelper.EncryptNN256(p_json);
                 }
                 else
                 {
@@ -345,7 +345,7 @@ namespace Connection
                             string json;
                             if (mbChenckBodyEncrpty)
                             {
-                                json = Crypto.Decrypt(msg);
+                                json = CryptoHelper.DecryptNN256(msg);
                             }
                             else
                             {

@@ -1,4 +1,4 @@
-namespace ElveNo.Model
+namespace VCLogWebSDK.Model
 {
 	//分机状态枚举
 	public enum ExtStatus

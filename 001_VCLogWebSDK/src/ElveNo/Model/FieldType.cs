@@ -1,4 +1,4 @@
-namespace ElveNo.Model
+namespace VCLogWebSDK.Model
 {
 	//字段类型
 	public enum FieldType

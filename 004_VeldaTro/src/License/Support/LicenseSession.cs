@@ -68,5 +68,18 @@ namespace License.Support
 		{
 			this.timestamp = value;
 		}
+		// LicSDK's names for the pairs above: request name, sequence number, success, finished, code, message text
+		public string SiLqJgRwG() { return GetLabel(); }
+		public void u0M5B8UMB(string value) { SetLabel(value); }
+		public long y7JyKGTAn() { return GetTimestamp(); }
+		public void DOZwpO7Lp(long value) { SetTimestamp(value); }
+		public bool lorjaXTYY() { return IsEnabled(); }
+		public void ReBoSDus0(bool value) { SetEnabled(value); }
+		public bool oigt5hpc0() { return IsLocked(); }
+		public void NTTWkHsML(bool value) { SetLocked(value); }
+		public int GPD3P9Jk4() { return GetRetryCount(); }
+		public void lslMZL4jB(int value) { SetRetryCount(value); }
+		public string o() { return GetToken(); }
+		public void tZ7NYqeXs(string value) { SetToken(value); }
 	}
 }

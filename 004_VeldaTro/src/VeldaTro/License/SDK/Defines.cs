@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using VeldaTro.Utils;
+using VCLogWebSDK;
 
 namespace VeldaTro.License.SDK
 {
@@ -54,6 +54,11 @@ namespace VeldaTro.License.SDK
         /// monopolize softdog
         /// </summary>
         Monopolize = 2,
+
+        /// <summary>
+        /// Accumulate
+        /// </summary>
+        Accumulate = 3,
     }
 
     /// <summary>

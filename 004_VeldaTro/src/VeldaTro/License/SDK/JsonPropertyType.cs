@@ -1,5 +1,5 @@
 using System;
-using VeldaTro.Utils;
+using VCLogWebSDK;
 
 namespace VeldaTro.License.SDK
 {

@@ -4,7 +4,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
+using License.Support;
 using VC38iQjyKeTGoLFluR;
+using VCLogWebSDK;
 
 namespace VeldaTro.License.SDK;
 /// <summary>
