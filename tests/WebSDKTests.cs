@@ -145,3 +145,22 @@ public class WebSDKTests
         Assert.Equal("127.0.0.1", sdk.GetVoiceIPByVoiceID(1).StringValue);
     }
 }
+
+[Collection("service")]
+public class ClientContractTests
+{
+    public ClientContractTests(ServiceFixture fixture) { fixture.Licensed(); }
+
+    [Fact]
+    public void CallerReachesTheHostThroughTheClientContracts()
+    {
+        var address = new System.ServiceModel.EndpointAddress("http://127.0.0.1:8733/WebSDK");
+        var binding = new System.ServiceModel.BasicHttpBinding();
+        var client = new System.ServiceModel.ChannelFactory<DranoRen.WebSDK.IWebSDK>(binding, address).CreateChannel();
+        Assert.Equal("127.0.0.1", client.GetVoiceIPByVoiceID(1).StringValue);
+        Assert.Equal(-110, client.GetVoiceIPByVoiceID(42).Code);
+        Assert.Equal("[{\"VoiceID\":1,\"ChannelID\":3}]", client.GetChannelByExt("8003").StringValue);
+        var older = new System.ServiceModel.ChannelFactory<VelriMex.JalvaVoWebSDK.IWebSDK>(binding, address).CreateChannel();
+        Assert.Equal("127.0.0.1", older.GetVoiceIPByVoiceID(1).StringValue);
+    }
+}

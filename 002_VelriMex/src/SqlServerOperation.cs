@@ -201,7 +201,7 @@ namespace VelriMex
         /// <param name="dbParam"></param>
         /// <param name="scriptFile"></param>
         /// <returns></returns>
-        private static List<string> GetCommandList(DatabaseParam dbParam, string scriptFile)
+        internal static List<string> GetCommandList(DatabaseParam dbParam, string scriptFile)
         {
             List<string> commandList = new List<string>();
             string fileLineStr = string.Empty;
