@@ -27,8 +27,12 @@ public class ServiceFixture : IDisposable
         mService = (ServiceBase)Activator.CreateInstance(typeof(SDKServer).Assembly.GetType("VCLogWebSDK.SDKService"), true);
         Invoke("OnStart", new object[] { new string[0] });
         Thread.Sleep(1500);
+        // The XML backup worker runs (SaveUpdateDatainXMLFile=1); the other tests write to the database.
+        SDKServer.m_bSaveUpdateDatainXMLFile = false;
         Client = new ChannelFactory<IWebSDK>(new BasicHttpBinding(), "http://127.0.0.1:8733/WebSDK").CreateChannel();
     }
+
+    public SDKServer Server => (SDKServer)mService.GetType().GetField("mSDKServer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mService);
 
     // Tests begin behind the licence check, after the licence worker's first check.
     public IWebSDK Licensed()
@@ -64,7 +68,7 @@ public class ServiceFixture : IDisposable
     public void Dispose()
     {
         Invoke("OnStop", new object[0]);
-        mRecorder.Kill();
+        if (!mRecorder.HasExited) mRecorder.Kill();
     }
 }
 

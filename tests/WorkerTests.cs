@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.ServiceModel;
+using System.Threading;
+using VCLogWebSDK;
+using VCLogWebSDK.Model;
+using Xunit;
+
+[Collection("service")]
+public class WorkerTests
+{
+    private readonly ServiceFixture mFixture;
+    public WorkerTests(ServiceFixture fixture) { mFixture = fixture; }
+
+    private static object State(string refId) =>
+        ServiceFixture.Query($"select State from VCLOGSDK.CustomerField where RecordReference='{refId}'").Rows.Cast<System.Data.DataRow>().Select(r => r[0]).FirstOrDefault();
+
+    [Fact]
+    public void UpdateOriginalDataCopiesCustomerFieldsAndGivesUpOnMissingRecords()
+    {
+        ServiceFixture.Query("replace into VCLog.RECORDORIGINALDATA (recordreference, startrecordtime, extension) values ('V0100120210101080000001','2021-01-01 08:00:00','8001')");
+        ServiceFixture.Query("delete from VCLOGSDK.CustomerField where RecordReference in ('V0100120210101080000001','V0100120210101080000099')");
+        ServiceFixture.Query("insert into VCLOGSDK.CustomerField (RecordReference, State, CustomerID, CustomerName, CallerNo) values ('V0100120210101080000001', 0, 21, 'Eve', '5550002'), ('V0100120210101080000099', 0, 22, 'Nobody', NULL)");
+
+        ServiceFixture.Until(() => Equals(State("V0100120210101080000001"), 1));
+        var row = ServiceFixture.Query("select CustomerID, ReservedOne, ReservedTwo from VCLog.RECORDORIGINALDATA where recordreference='V0100120210101080000001'").Rows[0];
+        Assert.Equal(21, row[0]);
+        Assert.Equal("Eve", row[1]);
+        Assert.Equal("5550002", row[2]);
+        // TryUpdateRecordTimes=3: a row that finds no recording goes 0, 2, 3 and is not tried again
+        ServiceFixture.Until(() => Equals(State("V0100120210101080000099"), 3));
+        Thread.Sleep(2500);
+        Assert.Equal(3, State("V0100120210101080000099"));
+
+        SDKServer.m_bDeleteRecord_CF = true;
+        try { ServiceFixture.Until(() => State("V0100120210101080000001") == null); }
+        finally { SDKServer.m_bDeleteRecord_CF = false; }
+        Assert.Equal(3, State("V0100120210101080000099"));
+    }
+
+    [Fact]
+    public void XmlBackupFileIsMovedIntoTheCustomerFieldTable()
+    {
+        var sdk = mFixture.Licensed();
+        SDKServer.m_bSaveUpdateDatainXMLFile = true;
+        try
+        {
+            Assert.True(sdk.UpdateRecordDataByID("V0100220210101080000007", "{\"CustomerName\":\"Xml\"}").Result);
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CustomerField");
+            Assert.Single(Directory.GetFiles(folder, "*V0100220210101080000007.xml"));
+            Assert.Equal(-400, sdk.UpdateRecordDataByID("V0100220210101080000007", "{}").Code);
+            ServiceFixture.Until(() => Directory.GetFiles(folder, "*.xml").Length == 0 && State("V0100220210101080000007") != null);
+            Assert.Equal("Xml", ServiceFixture.Query("select CustomerName from VCLOGSDK.CustomerField where RecordReference='V0100220210101080000007'").Rows[0][0]);
+        }
+        finally
+        {
+            SDKServer.m_bSaveUpdateDatainXMLFile = false;
+        }
+    }
+
+    [Fact]
+    public void MonitorRemovesStoppedCallsAfterThirtyMinutes()
+    {
+        lock (SDKServer.ListExtRefMappingLocker)
+        {
+            SDKServer.m_ListExtCallInfoMappings.Add(new CacheObject { Key = "SI_6001", InsertTime = DateTime.Now.AddMinutes(-31), Obj = new CallInfo { Extension = "6001", nAction = 0 } });
+            SDKServer.m_ListExtCallInfoMappings.Add(new CacheObject { Key = "SI_6002", InsertTime = DateTime.Now.AddMinutes(-31), Obj = new CallInfo { Extension = "6002", nAction = 1 } });
+            SDKServer.m_ListExtCallInfoMappings.Add(new CacheObject { Key = "SI_6003", InsertTime = DateTime.Now, Obj = new CallInfo { Extension = "6003", nAction = 0 } });
+        }
+        var server = mFixture.Server;
+        var monitor = typeof(SDKServer).GetMethod("MonitorWorker", BindingFlags.Instance | BindingFlags.NonPublic);
+        new Thread(() => monitor.Invoke(server, null)) { IsBackground = true }.Start();
+        ServiceFixture.Until(() => { lock (SDKServer.ListExtRefMappingLocker) return !SDKServer.m_ListExtCallInfoMappings.Any(c => c.Key == "SI_6001"); });
+        lock (SDKServer.ListExtRefMappingLocker)
+        {
+            Assert.Contains(SDKServer.m_ListExtCallInfoMappings, c => c.Key == "SI_6002");
+            Assert.Contains(SDKServer.m_ListExtCallInfoMappings, c => c.Key == "SI_6003");
+        }
+    }
+}
+
+public class LogTests
+{
+    [Fact]
+    public void LogRollsOverAndOldDayFoldersGo()
+    {
+        string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TestLog");
+        if (Directory.Exists(root)) Directory.Delete(root, true);
+        var old = Directory.CreateDirectory(Path.Combine(root, "20200101"));
+        Directory.SetLastWriteTime(old.FullName, DateTime.Now.AddDays(-3));
+        var logger = new LogOperator("T") { LogPath = "TestLog", LogMode = LogMode.All, LogFileMaxSize = 1, mLogSaveDays = 2 };
+        logger.Start();
+        try
+        {
+            for (int i = 0; i < 40; i++)
+                logger.WriteOperationLog(LogMode.Info, "Test", new string('x', 50));
+            string today = Path.Combine(root, DateTime.Now.ToString("yyyyMMdd"));
+            Assert.True(Directory.GetFiles(today, "log*.txt").Length >= 2);
+            ServiceFixture.Until(() => !Directory.Exists(old.FullName));
+            Assert.True(Directory.Exists(today));
+        }
+        finally
+        {
+            logger.Stop();
+        }
+    }
+}
