@@ -78,6 +78,8 @@ namespace VCLogWebSDK
 
 		//核心层
 		private static WebSDK mWebSDK;
+		//本会话订阅的回调客户端
+		private IWebSDKCallback mCallback;
 		//构造
 		public WebSDK3()
 		{
@@ -225,6 +227,7 @@ namespace VCLogWebSDK
 				//创建回调客户端
 				IWebSDKCallback callback = OperationContext.Current.GetCallbackChannel<IWebSDKCallback>();;
 				//订阅SDK事件
+				mCallback = callback;
 				WebSDKEvent += callback.WebSDKEvent;
 				return mWR;
 			}
@@ -246,7 +249,7 @@ namespace VCLogWebSDK
 			try
 			{
 				//创建回调客户端
-				IWebSDKCallback callback = OperationContext.Current.GetCallbackChannel<IWebSDKCallback>();;
+				IWebSDKCallback callback = mCallback ?? OperationContext.Current.GetCallbackChannel<IWebSDKCallback>();
 				//退订事件
 				WebSDKEvent -= callback.WebSDKEvent;
 				return mWR;

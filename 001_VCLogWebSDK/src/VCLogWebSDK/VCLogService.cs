@@ -154,7 +154,7 @@ namespace VCLogWebSDK
         public string GetRecordListByStartRecordTime(string from, string end)
         {
             WebSDKReturn ret = mWebSDK.GetRecordList(from, end,string.Empty);           
-            return ret.Message;
+            return ret.Result ? ret.StringValue : ret.Message;
         }
 
         public string GetRecordList(string from, string end, string JsonOtherConditions)
