@@ -23,6 +23,7 @@ public class ServiceFixture : IDisposable
     {
         string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Recorder/bin/Debug/net48/RecorderStandIn.exe"));
         mRecorder = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 3020") { UseShellExecute = false, RedirectStandardOutput = true });
+        mRecorder.BeginOutputReadLine();
         Thread.Sleep(1500);
         mService = (ServiceBase)Activator.CreateInstance(typeof(SDKServer).Assembly.GetType("VCLogWebSDK.SDKService"), true);
         Invoke("OnStart", new object[] { new string[0] });

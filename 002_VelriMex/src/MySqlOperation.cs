@@ -4,6 +4,7 @@
  * placeholder swapped, by SqlServerOperation.GetCommandList.
  */
 using System;
+using System.Data;
 using System.Data.Odbc;
 using System.IO;
 using System.Linq;
@@ -57,14 +58,7 @@ namespace VelriMex
                 using (OdbcCommand cmd = conn.CreateCommand())
                 {
                     conn.Open();
-                    foreach (FileInfo file in new DirectoryInfo(dirScript).GetFiles().Where(f => f.Extension.ToLower() == ".sql"))
-                    {
-                        foreach (string commandStr in SqlServerOperation.GetCommandList(dbParam, file.FullName))
-                        {
-                            cmd.CommandText = commandStr;
-                            cmd.ExecuteNonQuery();
-                        }
-                    }
+                    ExecuteScripts(cmd, dbParam, dirScript);
                 }
                 return true;
             }
@@ -72,6 +66,21 @@ namespace VelriMex
             {
                 msg = ex.Message;
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// 按GO分批执行目录中的.sql脚本
+        /// </summary>
+        internal static void ExecuteScripts(IDbCommand cmd, DatabaseParam dbParam, string dirScript)
+        {
+            foreach (FileInfo file in new DirectoryInfo(dirScript).GetFiles().Where(f => f.Extension.ToLower() == ".sql"))
+            {
+                foreach (string commandStr in SqlServerOperation.GetCommandList(dbParam, file.FullName))
+                {
+                    cmd.CommandText = commandStr;
+                    cmd.ExecuteNonQuery();
+                }
             }
         }
 

@@ -7,7 +7,6 @@
 using System;
 using System.Data.OracleClient;
 using System.IO;
-using System.Linq;
 
 namespace VelriMex
 {
@@ -53,14 +52,7 @@ namespace VelriMex
                 using (OracleCommand cmd = conn.CreateCommand())
                 {
                     conn.Open();
-                    foreach (FileInfo file in new DirectoryInfo(dirScript).GetFiles().Where(f => f.Extension.ToLower() == ".sql"))
-                    {
-                        foreach (string commandStr in SqlServerOperation.GetCommandList(dbParam, file.FullName))
-                        {
-                            cmd.CommandText = commandStr;
-                            cmd.ExecuteNonQuery();
-                        }
-                    }
+                    MySqlOperation.ExecuteScripts(cmd, dbParam, dirScript);
                 }
                 return true;
             }
