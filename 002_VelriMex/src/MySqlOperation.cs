@@ -26,39 +26,27 @@ namespace VelriMex
         /// </summary>
         public static bool TestConnection(DatabaseParam dbParam, ref string msg)
         {
-            try
-            {
-                using (OdbcConnection conn = new OdbcConnection(GetDBConnectionString(dbParam, true)))
-                {
-                    conn.Open();
-                }
-                return true;
-            }
-            catch (Exception ex)
-            {
-                msg = ex.Message;
-                return false;
-            }
+            return TestConnection(new OdbcConnection(GetDBConnectionString(dbParam, true)), ref msg);
         }
 
         /// <summary>
-        /// 通过数据库脚本创建数据库
+        /// 通过数据库脚本创建数据库(不指定数据库, 由脚本创建并切换到目标库)
         /// </summary>
         public static bool CreateDatabase(DatabaseParam dbParam, string dirScript, ref string msg)
         {
-            if (!Directory.Exists(dirScript))
-            {
-                msg = string.Format("Script directory not exist.");
-                return false;
-            }
+            return CreateDatabase(new OdbcConnection(GetDBConnectionString(dbParam, false)), dbParam, dirScript, ref msg);
+        }
+
+        /// <summary>
+        /// 打开连接即为测试
+        /// </summary>
+        internal static bool TestConnection(IDbConnection conn, ref string msg)
+        {
             try
             {
-                // 不指定数据库, 由脚本创建并切换到目标库
-                using (OdbcConnection conn = new OdbcConnection(GetDBConnectionString(dbParam, false)))
-                using (OdbcCommand cmd = conn.CreateCommand())
+                using (conn)
                 {
                     conn.Open();
-                    ExecuteScripts(cmd, dbParam, dirScript);
                 }
                 return true;
             }
@@ -72,14 +60,35 @@ namespace VelriMex
         /// <summary>
         /// 按GO分批执行目录中的.sql脚本
         /// </summary>
-        internal static void ExecuteScripts(IDbCommand cmd, DatabaseParam dbParam, string dirScript)
+        internal static bool CreateDatabase(IDbConnection conn, DatabaseParam dbParam, string dirScript, ref string msg)
         {
-            foreach (FileInfo file in new DirectoryInfo(dirScript).GetFiles().Where(f => f.Extension.ToLower() == ".sql"))
+            using (conn)
             {
-                foreach (string commandStr in SqlServerOperation.GetCommandList(dbParam, file.FullName))
+                if (!Directory.Exists(dirScript))
                 {
-                    cmd.CommandText = commandStr;
-                    cmd.ExecuteNonQuery();
+                    msg = string.Format("Script directory not exist.");
+                    return false;
+                }
+                try
+                {
+                    using (IDbCommand cmd = conn.CreateCommand())
+                    {
+                        conn.Open();
+                        foreach (FileInfo file in new DirectoryInfo(dirScript).GetFiles().Where(f => f.Extension.ToLower() == ".sql"))
+                        {
+                            foreach (string commandStr in SqlServerOperation.GetCommandList(dbParam, file.FullName))
+                            {
+                                cmd.CommandText = commandStr;
+                                cmd.ExecuteNonQuery();
+                            }
+                        }
+                    }
+                    return true;
+                }
+                catch (Exception ex)
+                {
+                    msg = ex.Message;
+                    return false;
                 }
             }
         }

@@ -1,12 +1,9 @@
 /*
  * Checks Oracle connectivity and builds the service tables from a folder of .sql scripts, through
  * System.Data.OracleClient as the service's OracleDAL connects; DBName is the service name. The
- * scripts are split into GO batches, with the name placeholder swapped, by
- * SqlServerOperation.GetCommandList.
+ * test and the script run are MySqlOperation's, over an Oracle connection.
  */
-using System;
 using System.Data.OracleClient;
-using System.IO;
 
 namespace VelriMex
 {
@@ -21,19 +18,7 @@ namespace VelriMex
         /// </summary>
         public static bool TestConnection(DatabaseParam dbParam, ref string msg)
         {
-            try
-            {
-                using (OracleConnection conn = new OracleConnection(GetDBConnectionString(dbParam)))
-                {
-                    conn.Open();
-                }
-                return true;
-            }
-            catch (Exception ex)
-            {
-                msg = ex.Message;
-                return false;
-            }
+            return MySqlOperation.TestConnection(new OracleConnection(GetDBConnectionString(dbParam)), ref msg);
         }
 
         /// <summary>
@@ -41,26 +26,7 @@ namespace VelriMex
         /// </summary>
         public static bool CreateDatabase(DatabaseParam dbParam, string dirScript, ref string msg)
         {
-            if (!Directory.Exists(dirScript))
-            {
-                msg = string.Format("Script directory not exist.");
-                return false;
-            }
-            try
-            {
-                using (OracleConnection conn = new OracleConnection(GetDBConnectionString(dbParam)))
-                using (OracleCommand cmd = conn.CreateCommand())
-                {
-                    conn.Open();
-                    MySqlOperation.ExecuteScripts(cmd, dbParam, dirScript);
-                }
-                return true;
-            }
-            catch (Exception ex)
-            {
-                msg = ex.Message;
-                return false;
-            }
+            return MySqlOperation.CreateDatabase(new OracleConnection(GetDBConnectionString(dbParam)), dbParam, dirScript, ref msg);
         }
 
         /// <summary>
