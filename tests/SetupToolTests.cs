@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using VelriMex;
 using Xunit;
 
@@ -32,5 +33,20 @@ public class SetupToolTests
         Assert.False(MySqlOperation.CreateDatabase(Param("sdkpass", "VCLOGSDK_SETUP"), Path.Combine(dir, "missing"), ref msg));
         Assert.Equal("Script directory not exist.", msg);
         ServiceFixture.Query("drop database VCLOGSDK_SETUP");
+
+        // the lines after the last GO are the last batch
+        string last = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LastBatch")).FullName;
+        File.WriteAllText(Path.Combine(last, "last.sql"), "CREATE DATABASE IF NOT EXISTS [VCLOGSDK]\nGO\nUSE [VCLOGSDK]\nGO\nCREATE TABLE LastBatch (id INT)\n");
+        ServiceFixture.Query("drop database if exists VCLOGSDK_LAST");
+        Assert.True(MySqlOperation.CreateDatabase(Param("sdkpass", "VCLOGSDK_LAST"), last, ref msg), msg);
+        Assert.Single(ServiceFixture.Query("show tables from VCLOGSDK_LAST").Rows.Cast<System.Data.DataRow>());
+        ServiceFixture.Query("drop database VCLOGSDK_LAST");
+    }
+
+    [Fact]
+    public void SqlServerConnectsToTheGivenPort()
+    {
+        var param = new DatabaseParam { Type = DatabaseType.SqlServer, Server = "srv01", Port = 1533, DBName = "CallLog", LoginUser = "sa", LoginPassword = "pw" };
+        Assert.Equal("srv01,1533", new System.Data.SqlClient.SqlConnectionStringBuilder(SqlServerOperation.GetDBConnectionString(param)).DataSource);
     }
 }

@@ -138,7 +138,7 @@ namespace VelriMex
                 // No database key is given, so the session starts in the login's default database;
                 // the scripts themselves must create or switch to the target.
                 SqlConnection conn = new SqlConnection(
-                    string.Format("server={0};uid={1};pwd={2};", dbParam.Server, dbParam.LoginUser, dbParam.LoginPassword));
+                    string.Format("server={0},{1};uid={2};pwd={3};", dbParam.Server, dbParam.Port, dbParam.LoginUser, dbParam.LoginPassword));
                 SqlCommand cmd = new SqlCommand();
                 cmd.Connection = conn;
                 try
@@ -189,10 +189,10 @@ namespace VelriMex
         /// <returns></returns>
         public static string GetDBConnectionString(DatabaseParam dbParam)
         {
-            // For example, Server "srv01" and DBName "CallLog" give
-            // "server=srv01;database=CallLog;uid=...;pwd=...;".
-            return string.Format("server={0};database={1};uid={2};pwd={3};",
-                    dbParam.Server, dbParam.DBName, dbParam.LoginUser, dbParam.LoginPassword);
+            // For example, Server "srv01", Port 1433 and DBName "CallLog" give
+            // "server=srv01,1433;database=CallLog;uid=...;pwd=...;".
+            return string.Format("server={0},{1};database={2};uid={3};pwd={4};",
+                    dbParam.Server, dbParam.Port, dbParam.DBName, dbParam.LoginUser, dbParam.LoginPassword);
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace VelriMex
             string fileLineStr = string.Empty;
             string commandStr = string.Empty;
             // Script files are decoded as GB2312.
-            StreamReader sr = new StreamReader(scriptFile, Encoding.GetEncoding("gb2312"));
+            using (StreamReader sr = new StreamReader(scriptFile, Encoding.GetEncoding("gb2312")))
             // Peek returns -1 only when no characters remain, so every line is read.
             while (sr.Peek() > -1)
             {
@@ -232,8 +232,11 @@ namespace VelriMex
                     commandStr = string.Empty;
                 }
             }
-            // Only batches closed by a GO line are returned; lines after the last GO are not
-            // included.
+            // Lines after the last GO are the last batch.
+            if (commandStr.Trim().Length > 0)
+            {
+                commandList.Add(commandStr.Replace(DATABASE_NAME, dbParam.DBName));
+            }
             return commandList;
         }
     }
