@@ -18,6 +18,11 @@ public class JsonTests
         Assert.Equal("[1,\"x\",{\"k\":2}]", json["list"].ToString());
         Assert.Equal(-1.5m, json["obj"]["n"].GetValue());
         Assert.Equal("{\"f1\":100,\"f2\":\"a b,c:d\",\"ok\":true,\"none\":null,\"list\":[1,\"x\",{\"k\":2}],\"obj\":{\"n\":-1.5}}", json.ToString());
+
+        var braces = new JsonObject("{\"a\":\"x}\",\"b\":\"[y\",\"c\":1}");
+        Assert.Equal("x}", braces["a"].GetValue());
+        Assert.Equal("[y", braces["b"].GetValue());
+        Assert.Equal(1, braces["c"].GetValue<int>());
     }
 
     [Fact]

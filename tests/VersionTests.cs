@@ -36,6 +36,7 @@ public class VersionTests
 
             ServiceFixture.Query("replace into VCLog.RECORDORIGINALDATA (recordreference, startrecordtime, ReservedOne) values ('V0100320190101080000001','2019-01-01 08:00:00','Fay')");
             Assert.Contains("\"RefID\":\"V0100320190101080000001\"", svc.GetRecordListByStartRecordTime("2019-01-01", "2019-01-02"));
+            Assert.StartsWith("ERROR\t-400", svc.GetRecordListByStartRecordTime("yesterday", "2019-01-02"));
             Assert.Contains("\"CustomerName\":\"Fay\"", svc.GetRecordList("2019-01-01", "2019-01-02", "{\"CustomerName\":\"Fay\"}"));
             Assert.Contains("/", svc.GetFilePathbyReservedFields("Fay"));
         }
@@ -59,6 +60,10 @@ public class VersionTests
         host.Open();
         try
         {
+            // a subscriber that goes away without unsubscribing is dropped and the others still get their events
+            var gone = new DuplexChannelFactory<IWebSDK3>(new InstanceContext(new Callback()), new NetTcpBinding(SecurityMode.None), "net.tcp://127.0.0.1:8734/WebSDK3").CreateChannel();
+            Assert.True(gone.SubscribeEvent().Result);
+            ((ICommunicationObject)gone).Abort();
             var callback = new Callback();
             var factory = new DuplexChannelFactory<IWebSDK3>(new InstanceContext(callback), new NetTcpBinding(SecurityMode.None), "net.tcp://127.0.0.1:8734/WebSDK3");
             var sdk = factory.CreateChannel();
@@ -76,6 +81,7 @@ public class VersionTests
                 Assert.Contains("\"Extension\":\"8001\"", callback.Events[0].StringValue);
             }
             Assert.Equal("Idle", sdk.GetExtensionStatus("8001").StringValue);
+            Assert.Equal(2, WebSDK3.WebSDKEvent.GetInvocationList().Length);
 
             Assert.True(sdk.UnsubscribeEvent().Result);
             Assert.True(sdk.StartRecord("8001", "").Result);

@@ -52,6 +52,41 @@ public class WebSDKTests
         }
     }
 
+    private static void Receive(string voiceIP, string text)
+    {
+        byte[] bytes = System.Text.Encoding.Default.GetBytes(text);
+        lock (SDKServer.QueueReceiveInfoLocker)
+            SDKServer.QueueReceiveInfo.Enqueue(new VCLogWebSDK.Model.ReceiveInfo { VoiceIP = voiceIP, Buffer = bytes, Size = bytes.Length });
+    }
+
+    private static VCLogWebSDK.Model.CallInfo Cached(string ext)
+    {
+        lock (SDKServer.ListExtRefMappingLocker)
+            return SDKServer.m_ListExtCallInfoMappings.FirstOrDefault(c => c.Key == "SI_" + ext)?.Obj as VCLogWebSDK.Model.CallInfo;
+    }
+
+    [Fact]
+    public void PartLinesStayWithTheirRecorder()
+    {
+        Receive("127.0.0.1", "record=1;refno=V0100120261218000000301;exten");
+        Receive("127.0.0.9", "record=1;refno=V0900120261218000000302;extension=9102;\r\n");
+        Receive("127.0.0.1", "sion=9101;\r\n");
+        ServiceFixture.Until(() => Cached("9101") != null && Cached("9102") != null);
+        Assert.Equal("V0100120261218000000301", Cached("9101").Reference);
+        Assert.Equal("127.0.0.1", Cached("9101").VoiceIP);
+        Assert.Equal("V0900120261218000000302", Cached("9102").Reference);
+        Assert.Equal("127.0.0.9", Cached("9102").VoiceIP);
+    }
+
+    [Fact]
+    public void StoppedConnectorIsDisconnected()
+    {
+        var connector = new VCLog6Connector();
+        Assert.True(connector.Connect("127.0.0.1", 3020));
+        connector.Stop();
+        Assert.False(connector.IsConnected);
+    }
+
     [Fact]
     public void RefIDFromDatabaseAndFileHttpPath()
     {
@@ -104,6 +139,8 @@ public class WebSDKTests
         var some = sdk.GetRecordList("2020-01-01 00:00:00", "2020-01-02 00:00:00", "{\"CustomerName\":\"Carol\",\"Nobody\":1}");
         Assert.Equal(1, some.IntValue);
         Assert.Equal(-400, sdk.GetRecordList("yesterday", "2020-01-02", "").Code);
+        ServiceFixture.Query("replace into VCLog.RECORDORIGINALDATA (recordreference, startrecordtime, extension, ReservedOne) values ('V0100320200201080000001','2020-02-01 08:00:00','8003','Say \"hi\" \\\\o/')");
+        Assert.Contains("\"CustomerName\":\"Say \\\"hi\\\" \\\\o/\"", sdk.GetRecordListByStartRecordTime("2020-02-01 00:00:00", "2020-02-02 00:00:00").StringValue);
 
         Assert.Equal("V0100320200101090000002", sdk.GetRefIDByReservedField("Dan").StringValue);
         Assert.Equal("V0100320200101080000001", sdk.GetRefIDByReservedField("{\"CustomerID\":11}").StringValue);

@@ -41,6 +41,41 @@ public class WorkerTests
     }
 
     [Fact]
+    public void DoneRowsGoOnlyAfterTheReservedDays()
+    {
+        ServiceFixture.Query("delete from VCLOGSDK.CustomerField where RecordReference in ('V0100120210101080000201','V0100120210101080000202')");
+        ServiceFixture.Query("insert into VCLOGSDK.CustomerField (RecordReference, State, UpdateTime) values ('V0100120210101080000201', 1, now() - interval 3 day), ('V0100120210101080000202', 1, now())");
+        string msg = string.Empty;
+        SDKServer.m_nReserveddays = 2;
+        try { SDKServer.m_dbcustomerFieldDataConnection.DeleteCFData(ref msg); }
+        finally { SDKServer.m_nReserveddays = 0; }
+        Assert.Null(State("V0100120210101080000201"));
+        Assert.Equal(1, State("V0100120210101080000202"));
+    }
+
+    [Fact]
+    public void UpdateFindsTheRowByTheConfiguredKeyColumn()
+    {
+        ServiceFixture.Query("create table if not exists VCLOGSDK.CFByCallRef (CallRef VARCHAR(50) PRIMARY KEY, State INT NOT NULL DEFAULT 0, UpdateTime DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, CustomerName VARCHAR(100))");
+        ServiceFixture.Query("delete from VCLOGSDK.CFByCallRef");
+        string table = SDKServer.m_strCFTableName, key = SDKServer.m_strCFKeyRefName, msg = string.Empty;
+        SDKServer.m_strCFTableName = "CFByCallRef";
+        SDKServer.m_strCFKeyRefName = "CallRef";
+        try
+        {
+            var data = new VCLogWebSDK.DataAccess.CustomerFieldData("MySqlDAL");
+            Assert.Equal(1, data.InsertUpdateCFData("(CallRef,CustomerName,state) values ('R1','Ann',0)", "CustomerName = 'Ann'", "R1", ref msg));
+            Assert.Equal(1, data.InsertUpdateCFData("(CallRef,CustomerName,state) values ('R1','Bob',0)", "CustomerName = 'Bob'", "R1", ref msg));
+        }
+        finally
+        {
+            SDKServer.m_strCFTableName = table;
+            SDKServer.m_strCFKeyRefName = key;
+        }
+        Assert.Equal("Bob", ServiceFixture.Query("select CustomerName from VCLOGSDK.CFByCallRef where CallRef='R1'").Rows[0][0]);
+    }
+
+    [Fact]
     public void XmlBackupFileIsMovedIntoTheCustomerFieldTable()
     {
         var sdk = mFixture.Licensed();
@@ -83,6 +118,63 @@ public class WorkerTests
 
 public class LogTests
 {
+    [Fact]
+    public void RootedAndChangedLogPathsWriteUnderTheirDayFolder()
+    {
+        string today = DateTime.Now.ToString("yyyyMMdd");
+        string rooted = Path.Combine(Path.GetTempPath(), "SdkRootedLog"), moved = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TestLogMoved");
+        foreach (string dir in new[] { rooted, moved })
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+        var logger = new LogOperator("T") { LogPath = rooted, LogMode = LogMode.All };
+        logger.Start();
+        try
+        {
+            Assert.True(logger.WriteOperationLog(LogMode.Info, "Test", "rooted"));
+            Assert.Single(Directory.GetFiles(Path.Combine(rooted, today), "log*.txt"));
+            logger.LogPath = "TestLogMoved";
+            Assert.True(logger.WriteOperationLog(LogMode.Info, "Test", "moved"));
+            Assert.Single(Directory.GetFiles(Path.Combine(moved, today), "log*.txt"));
+        }
+        finally
+        {
+            logger.Stop();
+        }
+    }
+
+    [Fact]
+    public void RolloverThatCannotRenameReportsFailure()
+    {
+        string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TestLogLocked"), today = Path.Combine(root, DateTime.Now.ToString("yyyyMMdd"));
+        if (Directory.Exists(today)) System.Diagnostics.Process.Start("chattr", "-i " + today).WaitForExit();
+        if (Directory.Exists(root)) Directory.Delete(root, true);
+        var logger = new LogOperator("T") { LogPath = "TestLogLocked", LogMode = LogMode.All, LogFileMaxSize = 1 };
+        logger.Start();
+        Assert.True(logger.WriteOperationLog(LogMode.Info, "Test", "first"));
+        // the day folder refuses the rename to the backup name
+        System.Diagnostics.Process.Start("chattr", "+i " + today).WaitForExit();
+        try
+        {
+            Assert.False(logger.WriteOperationLog(LogMode.Info, "Test", new string('x', 1100)));
+            Assert.Single(Directory.GetFiles(today, "log*.txt"));
+        }
+        finally
+        {
+            System.Diagnostics.Process.Start("chattr", "-i " + today).WaitForExit();
+            logger.Stop();
+        }
+    }
+
+    [Fact]
+    public void ServiceLogFailureBeforeTheOperationLoggerIsKept()
+    {
+        File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BlockedLog"), "");
+        var type = typeof(SDKServer).Assembly.GetType("VCLogWebSDK.SDKService");
+        var service = Activator.CreateInstance(type, true);
+        var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+        ((LogOperator)type.GetField("mLogOperator", flags).GetValue(service)).LogPath = "BlockedLog";
+        type.GetMethod("WriteOperationLog", flags).Invoke(service, new object[] { LogMode.Info, "OnStart", "Server starting..." });
+    }
+
     [Fact]
     public void LogRollsOverAndOldDayFoldersGo()
     {

@@ -214,6 +214,7 @@ namespace VCLogWebSDK
 
 		//订阅WebSDK事件
 		public static Action<WebSDKEventArgs> WebSDKEvent = delegate {};
+		private static readonly object WebSDKEventLocker = new object();
 
 		public WebSDKReturn SubscribeEvent()
 		{
@@ -228,7 +229,8 @@ namespace VCLogWebSDK
 				IWebSDKCallback callback = OperationContext.Current.GetCallbackChannel<IWebSDKCallback>();;
 				//订阅SDK事件
 				mCallback = callback;
-				WebSDKEvent += callback.WebSDKEvent;
+				lock (WebSDKEventLocker)
+					WebSDKEvent += callback.WebSDKEvent;
 				return mWR;
 			}
 			catch (Exception ex)
@@ -251,7 +253,8 @@ namespace VCLogWebSDK
 				//创建回调客户端
 				IWebSDKCallback callback = mCallback ?? OperationContext.Current.GetCallbackChannel<IWebSDKCallback>();
 				//退订事件
-				WebSDKEvent -= callback.WebSDKEvent;
+				lock (WebSDKEventLocker)
+					WebSDKEvent -= callback.WebSDKEvent;
 				return mWR;
 			}
 			catch (Exception ex)
@@ -283,7 +286,20 @@ namespace VCLogWebSDK
 		private static void SubWebSDKEvent(WebSDKEventArgs e)
 		{
 			if (WebSDKEvent != null)
-				WebSDKEvent(e);
+				foreach (Action<WebSDKEventArgs> handler in WebSDKEvent.GetInvocationList())
+				{
+					//断开的客户端不影响其他订阅者, 并被退订
+					try
+					{
+						handler(e);
+					}
+					catch (Exception ex)
+					{
+						lock (WebSDKEventLocker)
+							WebSDKEvent -= handler;
+						SubLogging(LogMode.Error, "SubWebSDKEvent", ex.Message);
+					}
+				}
 		}
 
 		private static void SubLogging(LogMode mode, string category, string msg)

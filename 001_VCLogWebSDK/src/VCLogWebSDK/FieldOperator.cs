@@ -25,7 +25,7 @@ namespace VCLogWebSDK
                 JsonObject x = new JsonObject(json);
                 string[] keys = x.GetPropertyNames();
                 List<Field> list = new List<Field>();
-                if (keys.Length <= 0)
+                if (keys == null || keys.Length <= 0)
                 {
                     return list;
                 }
@@ -129,7 +129,7 @@ namespace VCLogWebSDK
                     string value = f.Value.ToString();
                     if (f.Type != FieldType.Numeric)
                     {
-                        value = "\"" + value + "\"";
+                        value = "\"" + value.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
                     }
                     strField += string.Format("\"{0}\":{1},", key, value);
                 }

@@ -71,13 +71,13 @@ namespace VCLogWebSDK
                     escapeStack.Pop();
                     continue;
                 }
-                if ((ch == '[' || ch == '{') && strStack.Count == 0)
+                if ((ch == '[' || ch == '{') && strStack.Count == 0 && escapeStack.Count == 0)
                 {
                     arrayStack.Push(ch == '[' ? ']' : '}');
                     temp.Append(ch);
                     continue;
                 }
-                if ((ch == ']' || ch == '}') && strStack.Count == 0 && arrayStack.Peek() == ch)
+                if ((ch == ']' || ch == '}') && strStack.Count == 0 && escapeStack.Count == 0 && arrayStack.Peek() == ch)
                 {
                     arrayStack.Pop();
                     temp.Append(ch);

@@ -194,6 +194,7 @@ namespace VCLogWebSDK
 
                     string LogFilePath = Path.Combine(m_LogPathDate, string.Format("{0}{1}.txt", mLogFileName, mLastDate.ToString("yyyyMMdd")));
 
+                    Directory.CreateDirectory(m_LogPathDate);
                     mLogWriter = new StreamWriter(LogFilePath, true, Encoding.Default);
                 }
             }
@@ -290,7 +291,7 @@ namespace VCLogWebSDK
                 this.m_LogPathDate = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, string.Format("{0}{1}", mLogPath, "\\" + DateTime.Now.ToString("yyyyMMdd")));
 
                 string strLogPath_Day = Path.IsPathRooted(mLogPath)//日期末级目录
-                    ? mLogPath
+                    ? this.m_LogPathDate
                     : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, string.Format("{0}{1}", mLogPath, "\\" + DateTime.Now.ToString("yyyyMMdd")));
 
                 if (!Directory.Exists(strLogPath_Day))
@@ -317,13 +318,13 @@ namespace VCLogWebSDK
                     }
 
                     mLogWriter = new StreamWriter(LogFilePath, true/*追加写模式*/, Encoding.Default);
-                }
 
-                //3、记录开始日志
-                mLogWriter.WriteLine("{0}\tLog Started.{1}",
-                    LogMode.Info,
-                    this.mLastDate.ToString("yyyy/MM/dd"));
-                mLogWriter.Flush();
+                    //3、记录开始日志
+                    mLogWriter.WriteLine("{0}\tLog Started.{1}",
+                        LogMode.Info,
+                        this.mLastDate.ToString("yyyy/MM/dd"));
+                    mLogWriter.Flush();
+                }
 
                 //4、启动删除线程
                 if (!m_bStart)
@@ -501,14 +502,21 @@ namespace VCLogWebSDK
                     strBackupPath = Path.Combine(m_LogPathDate, string.Format("{0}{1}.txt", mLogFileName, DateTime.Now.ToString("yyyyMMddhhmmssfff")));
                     mLogWriter.Dispose();
                     mLogWriter.Close();
+                    bool bMoved = false;
                     try
                     {
                         prefileinfo.MoveTo(strBackupPath);
+                        bMoved = true;
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        mErrorMsg = ex.Message;
                     }
                     mLogWriter = new StreamWriter(LogFilePath, true, Encoding.Default);//创建新日志文件
+                    if (!bMoved)
+                    {
+                        return false;
+                    }
 
                     WriteOperationLog(LogMode.Info, "BackupLog", string.Format("Backup log {0} successful.", strBackupPath));
                 }
@@ -603,7 +611,7 @@ namespace VCLogWebSDK
             }
             try
             {
-                this.mThreadDelete = new Thread(new ThreadStart(DeleteLogWorker));
+                this.mThreadDelete = new Thread(new ThreadStart(DeleteLogWorker)) { IsBackground = true };
                 this.mThreadDelete.Start();
             }
             catch (Exception)

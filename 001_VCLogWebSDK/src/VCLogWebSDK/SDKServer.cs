@@ -282,13 +282,14 @@ namespace VCLogWebSDK
         /// <returns></returns>
         private bool LoadVMCData()
         {
+            DataAccess.VMCParam vmcConnection = null;
             try
             {
                 string strErr = string.Empty;
 
                 //加载VMC数据
                 string strVMCDAL = ConfigurationManager.AppSettings["VMCDAL"];
-                DataAccess.VMCParam vmcConnection = new DataAccess.VMCParam(strVMCDAL);
+                vmcConnection = new DataAccess.VMCParam(strVMCDAL);
                 if (vmcConnection == null)
                 {
                     SubLogging(LogMode.Error, "LoadVMCData", string.Format("IVMCParam is null.\t{0}", strErr));
@@ -301,6 +302,7 @@ namespace VCLogWebSDK
                 if (dsVoice == null)
                 {
                     SubLogging(LogMode.Error, "LoadVMCData", string.Format("DataSetVoiceParam is null.\t{0}", strErr));
+                    vmcConnection.CloseConnection();
                     return false;
                 }
                 m_ListVoiceParams.Clear();
@@ -323,6 +325,7 @@ namespace VCLogWebSDK
                 if (dsChannel == null)
                 {
                     SubLogging(LogMode.Error, "LoadVMCData", string.Format("DataSetChannelParam is null.\t{0}", strErr));
+                    vmcConnection.CloseConnection();
                     return false;
                 }
                 m_ListChannelParams.Clear();
@@ -347,6 +350,7 @@ namespace VCLogWebSDK
             catch (Exception ex)
             {
                 SubLogging(LogMode.Error, "LoadVMCData", ex.Message);
+                if (vmcConnection != null) vmcConnection.CloseConnection();
                 return false;
             }
         }
@@ -418,7 +422,7 @@ namespace VCLogWebSDK
                 //XML文件保存目录
                 m_strCFTableName = ConfigurationManager.AppSettings["CFTableName"];
                 SubLogging(LogMode.Info, "InitConfig", string.Format("CFTableName:{0}", m_strCFTableName));
-                if (!m_strCFTableName.Equals(string.Empty))
+                if (!string.IsNullOrEmpty(m_strCFTableName))
                 {
                     m_strXMLFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, m_strCFTableName);
 
@@ -647,6 +651,8 @@ namespace VCLogWebSDK
         {
             string strMessage = string.Empty;
             string strLast = string.Empty;
+            //每个语音服务器未收完的行
+            Dictionary<string, string> dictLast = new Dictionary<string, string>();
             char[] charCRLF = new char[] { '\r', '\n' };
             char[] charSemicolon = new char[] { ';' };
             char[] charEquals = new char[] { '=' };
@@ -681,22 +687,22 @@ namespace VCLogWebSDK
                     strVoiceIP = receiveInfo.VoiceIP;
                     int nVoiceID = receiveInfo.VoiceID;
                     strMessage = Encoding.Default.GetString(receiveInfo.Buffer, 0, receiveInfo.Size);
-                    if (!string.IsNullOrEmpty(strLast))
+                    if (dictLast.TryGetValue(strVoiceIP, out strLast) && !string.IsNullOrEmpty(strLast))
                     {
                         strMessage = strLast + strMessage;
-                        strLast = string.Empty;
+                        dictLast.Remove(strVoiceIP);
                     }
 
                     if (strMessage.IndexOf("\r\n") <= -1)
                     {
-                        strLast = strMessage;
+                        dictLast[strVoiceIP] = strMessage;
                         Thread.Sleep(10);
                         continue;
                     }
 
                     if (!strMessage.EndsWith("\r\n"))
                     {
-                        strLast = strMessage.Substring(strMessage.LastIndexOf("\r\n") + 2);
+                        dictLast[strVoiceIP] = strMessage.Substring(strMessage.LastIndexOf("\r\n") + 2);
                         strMessage = strMessage.Substring(0, strMessage.LastIndexOf("\r\n"));
                     }
 
@@ -913,7 +919,11 @@ namespace VCLogWebSDK
                 DateTime dtInsertTime = DateTime.Now;
 
                 //Save CallInfo to cache
-                CacheObject callExtMapping = m_ListExtCallInfoMappings.FirstOrDefault(e => e.Key == string.Format("SI_{0}", RecordInfo.Extension));
+                CacheObject callExtMapping;
+                lock (ListExtRefMappingLocker)
+                {
+                    callExtMapping = m_ListExtCallInfoMappings.FirstOrDefault(e => e.Key == string.Format("SI_{0}", RecordInfo.Extension));
+                }
                 if (callExtMapping == null)
                 {
                     callExtMapping = new CacheObject();
@@ -1214,7 +1224,7 @@ namespace VCLogWebSDK
                     {
                         Thread.Sleep(10);
                         nResult = nResult + 1;
-                        strRefID = dr["RecordReference"].ToString();
+                        strRefID = dr[m_strCFKeyRefName].ToString();
                         nState = int.Parse(dr["state"].ToString());
                       
 

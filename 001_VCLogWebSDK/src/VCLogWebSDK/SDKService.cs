@@ -93,7 +93,7 @@ namespace VCLogWebSDK
         {
             if(mSDKServer!=null)
             {
-                mSDKServer.Start();
+                mSDKServer.Stop();
             }
             
 
@@ -224,6 +224,11 @@ namespace VCLogWebSDK
         
         private void CloseWebSDKService()
         {
+            WebSDK.Logging -= WebSDK_Logging;
+            WebSDK.OpertionLogging -= WebSDK_OpertionLogging;
+            VCLogService.Logging -= VCLogService_Logging;
+            WebSDK3.Logging -= WebSDK3_Logging;
+            SDKServer.SDKEvent -= WebSDK3.SDKServer_SDKEvent;
             try
             {
                 if (mServiceHost != null)
@@ -248,6 +253,11 @@ namespace VCLogWebSDK
             catch (System.Exception ex)
             {
                 WriteOperationLog(LogMode.Error, "CloseWebSDKService", ex.Message);
+                foreach (ServiceHost host in new ServiceHost[] { mServiceHost, mServiceHost2, mServiceHost3 })
+                {
+                    if (host != null) host.Abort();
+                }
+                mServiceHost = mServiceHost2 = mServiceHost3 = null;
             }
         }
 
@@ -315,7 +325,7 @@ namespace VCLogWebSDK
             if (mLogOperator != null)
             {
                 bool bSuccess = mLogOperator.WriteOperationLog(mode, category, msg);
-                if (!bSuccess)
+                if (!bSuccess && mOperationLogger != null)
                 {
                     mOperationLogger.WriteOperationLog(LogMode.Error,"Test",msg);
                 }

@@ -97,12 +97,13 @@ namespace VCLogWebSDK
         /// <returns></returns>
         public bool Connect(string ipAddress, int port)
         {
+            Socket client = null;
             try
             {
                 mHost = ipAddress;
                 mPort = port;
 
-                Socket client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 client.Connect(ipAddress, port);
                 if (!client.Connected)
                 {
@@ -114,6 +115,7 @@ namespace VCLogWebSDK
 
                     return false;
                 }
+                if (mSocket != null) mSocket.Close();
                 mSocket = client;
                 mClient = mSocket.LocalEndPoint.ToString();
 
@@ -134,6 +136,7 @@ namespace VCLogWebSDK
             catch (System.Exception ex)
             {
                 mIsConnected = false;
+                if (client != null && client != mSocket) client.Close();
                 SubLogging(LogMode.Error, string.Format("Connect\tConnect to VCLog6 fail.\t{0}", ex.Message));
                 return false;
             }
@@ -144,6 +147,8 @@ namespace VCLogWebSDK
             StopReconnectThread();
             StopHeartBeatThread();
             StopReceiveThread();
+            mIsConnected = false;
+            if (mSocket != null) mSocket.Close();
 
             SubLogging(LogMode.Info, string.Format("Stop\tVCLog6 stopped.\t{0}", mClient));
         }
@@ -161,7 +166,7 @@ namespace VCLogWebSDK
             }
             try
             {
-                mThreadHeartBeat = new Thread(new ParameterizedThreadStart(HeartBeatWorker));
+                mThreadHeartBeat = new Thread(new ParameterizedThreadStart(HeartBeatWorker)) { IsBackground = true };
                 mThreadHeartBeat.Start(this);
 
                 SubLogging(LogMode.Info, string.Format("StartHeartBeatThread\tHeartBeat thread started.\t{0}",mThreadHeartBeat.ManagedThreadId));
@@ -226,7 +231,7 @@ namespace VCLogWebSDK
             }
             try
             {
-                mThreadReconnect = new Thread(new ParameterizedThreadStart(ReconnectWorker));
+                mThreadReconnect = new Thread(new ParameterizedThreadStart(ReconnectWorker)) { IsBackground = true };
                 mThreadReconnect.Start(this);
 
                 SubLogging(LogMode.Info, string.Format("StartReconnectThread\tReconnect thread started.\t{0}",mThreadReconnect.ManagedThreadId));
@@ -293,7 +298,7 @@ namespace VCLogWebSDK
             }
             try
             {
-                mThreadReceive = new Thread(new ParameterizedThreadStart(ReceiveThreadWorker));
+                mThreadReceive = new Thread(new ParameterizedThreadStart(ReceiveThreadWorker)) { IsBackground = true };
                 mThreadReceive.Start(this);
 
                 SubLogging(LogMode.Info, string.Format("StartReceiveThread\tReceive thread started.\t{0}",mThreadReceive.ManagedThreadId));

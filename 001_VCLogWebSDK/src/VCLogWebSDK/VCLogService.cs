@@ -154,7 +154,11 @@ namespace VCLogWebSDK
         public string GetRecordListByStartRecordTime(string from, string end)
         {
             WebSDKReturn ret = mWebSDK.GetRecordList(from, end,string.Empty);           
-            return ret.Result ? ret.StringValue : ret.Message;
+            if (!ret.Result)
+            {
+                return string.Format("{0}\t{1}\t{2}", "ERROR", ret.Code, ret.Message);
+            }
+            return ret.StringValue;
         }
 
         public string GetRecordList(string from, string end, string JsonOtherConditions)

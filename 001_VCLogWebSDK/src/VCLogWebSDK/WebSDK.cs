@@ -76,6 +76,7 @@ namespace VCLogWebSDK
         /// Id of every request.
         /// </summary>
         public static int RequestID = 0;
+        private static readonly object RequestIDLocker = new object();
         private int mRequestID;
 
         private string mRemoteInfo;
@@ -167,16 +168,19 @@ namespace VCLogWebSDK
         /// <returns>RequestID</returns>
         public int CreateSessionID()
         {
-            if (RequestID > Math.Pow(10, 5))
+            lock (RequestIDLocker)
             {
-                RequestID = 0;
-            }
-            else
-            {
-                RequestID += 1;
-            }
+                if (RequestID > Math.Pow(10, 5))
+                {
+                    RequestID = 0;
+                }
+                else
+                {
+                    RequestID += 1;
+                }
 
-            return RequestID;
+                return RequestID;
+            }
         }
 
         private string GetRemoteInfo()
@@ -307,6 +311,12 @@ namespace VCLogWebSDK
             string strXMLTempFile = string.Empty;
             try
             {
+                //文件只写在备份目录中
+                if (strRecordReference.IndexOfAny(new char[] { '/', '\\' }) >= 0)
+                {
+                    msg = "Record reference invalid.";
+                    return false;
+                }
                 if (!Directory.Exists(SDKServer.m_strXMLFilePath))
                     Directory.CreateDirectory(SDKServer.m_strXMLFilePath);
                 //获取文件名
@@ -1344,7 +1354,11 @@ namespace VCLogWebSDK
                     List<FieldMapConfig> ListFieldConfigs = FieldMappingOperator.GetFieldMappingList(strConfigPath, ref strErrMsg);
                     if (ListFieldConfigs == null)
                     {
-                        SubLogging(LogMode.Info, "GetRefIDByReservedField", strErrMsg);
+                        SubLogging(LogMode.Error, "GetRefIDByReservedField", strErrMsg);
+                        ret.Result = false;
+                        ret.Code = -500;
+                        ret.Message = string.Format("Get field list from config file fail.\t{0}", strErrMsg);
+                        return ret;
                     }
 
                     foreach (Model.Field field in ListFields.ToList())

@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using System.Linq;
 using System.Data;
+using System.Globalization;
 
 using VCLogWebSDKCommon;
 
@@ -55,13 +56,13 @@ namespace VCLogWebSDK.DataAccess
             {
                 if (m_strDBType.Equals("OracleDAL"))
                 {
-                    strSql += String.Format(" and UpdateTime > to_date('{0}','yyyy-MM-dd HH24:MI:SS')",
-                                            (DateTime.Now.AddDays(-(SDKServer.m_nReserveddays))));
+                    strSql += String.Format(" and UpdateTime < to_date('{0}','yyyy-MM-dd HH24:MI:SS')",
+                                            (DateTime.Now.AddDays(-(SDKServer.m_nReserveddays))).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
                 }
                 else
                 {
-                    strSql += String.Format(" and UpdateTime > '{0}'", 
-                                            (DateTime.Now.AddDays(-(SDKServer.m_nReserveddays))));
+                    strSql += String.Format(" and UpdateTime < '{0}'", 
+                                            (DateTime.Now.AddDays(-(SDKServer.m_nReserveddays))).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
                 }
             }
             int nRet = m_dbLogicAccess.ExecuteNonQuery(strSql, ref msg);
@@ -96,7 +97,7 @@ namespace VCLogWebSDK.DataAccess
             {
                 strSql += string.Format(",{0}", strUpdateData);
             }
-            strSql += string.Format(" where recordreference='{0}'", DBConnection.DBLogicAccess.EscapeLiteral(strRecordReference));
+            strSql += string.Format(" where {0}='{1}'", SDKServer.m_strCFKeyRefName, DBConnection.DBLogicAccess.EscapeLiteral(strRecordReference));
             int nRet = m_dbLogicAccess.ExecuteNonQuery(strSql, ref msg);
             return nRet;
         }
@@ -118,7 +119,7 @@ namespace VCLogWebSDK.DataAccess
             }
             else
             {
-                strSql = string.Format("select * from {0} where state != 1 and state < {1}  and ROWNUM <= 1000 order by UpdateTime", 
+                strSql = string.Format("select * from (select * from {0} where state != 1 and state < {1} order by UpdateTime) where ROWNUM <= 1000", 
                     SDKServer.m_strCFTableName, SDKServer.m_nTryUpdateRecordTimes);
             }
 
