@@ -290,9 +290,7 @@ namespace VCLogWebSDK
 
                 this.m_LogPathDate = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, string.Format("{0}{1}", mLogPath, "\\" + DateTime.Now.ToString("yyyyMMdd")));
 
-                string strLogPath_Day = Path.IsPathRooted(mLogPath)//日期末级目录
-                    ? this.m_LogPathDate
-                    : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, string.Format("{0}{1}", mLogPath, "\\" + DateTime.Now.ToString("yyyyMMdd")));
+                string strLogPath_Day = this.m_LogPathDate;//日期末级目录
 
                 if (!Directory.Exists(strLogPath_Day))
                 {

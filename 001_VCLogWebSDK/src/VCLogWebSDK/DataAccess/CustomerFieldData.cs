@@ -54,15 +54,14 @@ namespace VCLogWebSDK.DataAccess
             strSql = String.Format("delete from {0} where state = 1", SDKServer.m_strCFTableName);
             if (SDKServer.m_nReserveddays > 0)
             {
+                string strBefore = DateTime.Now.AddDays(-(SDKServer.m_nReserveddays)).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 if (m_strDBType.Equals("OracleDAL"))
                 {
-                    strSql += String.Format(" and UpdateTime < to_date('{0}','yyyy-MM-dd HH24:MI:SS')",
-                                            (DateTime.Now.AddDays(-(SDKServer.m_nReserveddays))).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+                    strSql += String.Format(" and UpdateTime < to_date('{0}','yyyy-MM-dd HH24:MI:SS')", strBefore);
                 }
                 else
                 {
-                    strSql += String.Format(" and UpdateTime < '{0}'", 
-                                            (DateTime.Now.AddDays(-(SDKServer.m_nReserveddays))).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+                    strSql += String.Format(" and UpdateTime < '{0}'", strBefore);
                 }
             }
             int nRet = m_dbLogicAccess.ExecuteNonQuery(strSql, ref msg);
