@@ -52,7 +52,7 @@ namespace VCLogWebSDK
         public static List<FieldMapConfig> ListCustomFieldMapConfigs;
         public static List<FieldMapConfig> ListOriginalDataMapConfigs;
         public static List<FieldMapConfig> ListSelectConditionMapConfigs;
-        public static List<FieldMapConfig> ListResevedFileMapConfigs;
+        public static List<FieldMapConfig> ListReservedFieldMapConfigs;
         public static List<WaitObject> ListStartRecordWaitObjects;
         public static object ListRecordWaitObjectLocker;
         public static object ListExtRefMappingLocker;
@@ -94,7 +94,7 @@ namespace VCLogWebSDK
             ListCustomFieldMapConfigs = new List<FieldMapConfig>();
             ListOriginalDataMapConfigs = new List<FieldMapConfig>();
             ListSelectConditionMapConfigs = new List<FieldMapConfig>();
-            ListResevedFileMapConfigs = new List<FieldMapConfig>();
+            ListReservedFieldMapConfigs = new List<FieldMapConfig>();
             ListStartRecordWaitObjects = new List<WaitObject>();
             ListRecordWaitObjectLocker = new object();
             m_ListExtCallInfoMappings = new List<CacheObject>();
@@ -263,12 +263,12 @@ namespace VCLogWebSDK
             strPath = Path.Combine(strCurrentDirectory, "ReservedFieldMapping.xml");
             if (File.Exists(strPath))
             {
-                ListResevedFileMapConfigs.Clear();
-                ListResevedFileMapConfigs = FieldMappingOperator.GetFieldMappingList(strPath, ref strErr);
-                if (ListResevedFileMapConfigs == null)
+                ListReservedFieldMapConfigs.Clear();
+                ListReservedFieldMapConfigs = FieldMappingOperator.GetFieldMappingList(strPath, ref strErr);
+                if (ListReservedFieldMapConfigs == null)
                 {
                     SubLogging(LogMode.Error, "LoadMappingConfig", strErr);
-                    ListResevedFileMapConfigs = new List<FieldMapConfig>();
+                    ListReservedFieldMapConfigs = new List<FieldMapConfig>();
                 }
             }
 
@@ -1153,10 +1153,10 @@ namespace VCLogWebSDK
             string strErr = string.Empty;
 
             //获取OriginalData映射配置
-            string strCustomerFieldMappingFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
+            string strOriginalDataFieldMappingFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
                 "OriginalDataFieldMapping.xml");
             List<FieldMapConfig> listFieldMapping = FieldMappingOperator.GetFieldMappingList(
-                strCustomerFieldMappingFile, ref strErr);
+                strOriginalDataFieldMappingFile, ref strErr);
             if (listFieldMapping == null)
             {
                 SubLogging(LogMode.Error, "UpdateOriginalDataWorker", string.Format("List field mapping is null.\t{0}", strErr));
@@ -1216,7 +1216,7 @@ namespace VCLogWebSDK
                     int nResultState=0;
 
                     string strRefID = string.Empty;
-                    string strCondition = string.Empty;
+                    string strUpdateData = string.Empty;
                     int nState = 0;
 
                     List<List<Field>> listFieldList = FieldOperator.GetFieldListList(dsUpdate.Tables[0], ref strErr);
@@ -1234,9 +1234,9 @@ namespace VCLogWebSDK
                         List<Field> listFieldMapped = new List<Field>();
                         foreach (FieldMapConfig fieldMapping in listFieldMapping)
                         {
-                            Field drCustomerFieldData = listField.FirstOrDefault(p =>
+                            Field customerFieldData = listField.FirstOrDefault(p =>
                                 fieldMapping.CustomerName.ToLower() == p.Key.ToLower());
-                            if (drCustomerFieldData == null)
+                            if (customerFieldData == null)
                             {
                                 continue;
                             }
@@ -1244,12 +1244,12 @@ namespace VCLogWebSDK
                             Field fieldData = new Field();
                             fieldData.Key = fieldMapping.FieldName;
                             fieldData.Type = fieldMapping.FieldType != null && fieldMapping.FieldType.ToLower() == "numeric" ? FieldType.Numeric : FieldType.String;
-                            fieldData.Value = drCustomerFieldData.Value;
+                            fieldData.Value = customerFieldData.Value;
                             listFieldMapped.Add(fieldData);
                         }
 
 
-                        strCondition = string.Empty;
+                        strUpdateData = string.Empty;
                         foreach (Field fieldItem in listFieldMapped)
                         {
                             if (fieldItem.Value.ToString().Length <= 0)
@@ -1263,26 +1263,26 @@ namespace VCLogWebSDK
                                 {
                                     continue;
                                 }
-                                strCondition += string.Format("{0}={1},", fieldItem.Key, fieldItem.Value);
+                                strUpdateData += string.Format("{0}={1},", fieldItem.Key, fieldItem.Value);
 
                             }
                             else
                             {
-                                strCondition += string.Format("{0}='{1}',", fieldItem.Key, fieldItem.Value.ToString().Replace("'", "''"));
+                                strUpdateData += string.Format("{0}='{1}',", fieldItem.Key, fieldItem.Value.ToString().Replace("'", "''"));
                             }
                         }
 
-                        if (strCondition.Length > 0)
+                        if (strUpdateData.Length > 0)
                         {
-                            strCondition = strCondition.Substring(0, strCondition.Length - 1);
+                            strUpdateData = strUpdateData.Substring(0, strUpdateData.Length - 1);
                         }
 
-                        SubLogging(LogMode.Debug, "UpdateOriginalDataWorker", string.Format("Start Update condition:{0}", strCondition));
+                        SubLogging(LogMode.Debug, "UpdateOriginalDataWorker", string.Format("Start Update condition:{0}", strUpdateData));
 
 
 
                         DateTime dtUpStart = DateTime.Now;
-                        nResultState = m_dbOriginalRecordDataConnection.UpdateRecordData(strRefID, strCondition, ref strErr);
+                        nResultState = m_dbOriginalRecordDataConnection.UpdateRecordData(strRefID, strUpdateData, ref strErr);
                         DateTime dtUpEnd = DateTime.Now;
                         SubLogging(LogMode.Debug, "UpdateOriginalDataWorker", string.Format("End Update {0}", (dtUpEnd - dtUpStart).TotalMinutes));
                        
@@ -1409,7 +1409,7 @@ namespace VCLogWebSDK
                 SubLogging(LogMode.Info, "MonitorWorker", string.Format("CustomFieldMapConfig\t{0}", ListCustomFieldMapConfigs.Count));
                 SubLogging(LogMode.Info, "MonitorWorker", string.Format("OriginalDataMapConfig\t{0}", ListOriginalDataMapConfigs.Count));
                 SubLogging(LogMode.Info, "MonitorWorker", string.Format("SelectConditionMapConfig\t{0}", ListSelectConditionMapConfigs.Count));
-                SubLogging(LogMode.Info, "MonitorWorker", string.Format("ResevedFileMapConfig\t{0}", ListResevedFileMapConfigs.Count));
+                SubLogging(LogMode.Info, "MonitorWorker", string.Format("ResevedFileMapConfig\t{0}", ListReservedFieldMapConfigs.Count));
                 SubLogging(LogMode.Info, "MonitorWorker", string.Format("StartRecordWaitObject\t{0}", ListStartRecordWaitObjects.Count));
                 SubLogging(LogMode.Info, "MonitorWorker", string.Format("ExtRefMappings\t{0}", m_ListExtCallInfoMappings.Count));  
                 SubLogging(LogMode.Info, "MonitorWorker", string.Format("VoiceVersion\t{0}", m_nVoiceVersion));
@@ -1572,21 +1572,21 @@ namespace VCLogWebSDK
 
                         for (int i = 0; i < items.Count; i++)
                         {
-                            string strFile = string.Empty;
+                            string strMsg = string.Empty;
 
                             string strPath = Path.Combine(m_strXMLFilePath, items[i].Name);
 
-                            string strCF_359_Fileds = string.Empty;
-                            string strOtherFieldsConditions = string.Empty;
-                            string strReservedFieldsConditions = string.Empty;
+                            string strInsertCFData = string.Empty;
+                            string strRecordReference = string.Empty;
+                            string strUpdateCFData = string.Empty;
                             if (WebSDK.GetXMLFile(strPath,
-                                    ref strCF_359_Fileds, ref strReservedFieldsConditions, ref strOtherFieldsConditions, ref strFile))
+                                    ref strInsertCFData, ref strUpdateCFData, ref strRecordReference, ref strMsg))
                             {
 
                                 DateTime dtfirstTime = System.DateTime.Now;
                                 SubLogging(LogMode.Debug, "CheckXMLFileWorker", "Start InsertCFData");
                                 int nRet = m_dbcustomerFieldDataConnection.InsertUpdateCFData(
-                                    strCF_359_Fileds, strReservedFieldsConditions,strOtherFieldsConditions, ref strFile);
+                                    strInsertCFData, strUpdateCFData,strRecordReference, ref strMsg);
                                 DateTime dtEndTime = System.DateTime.Now;
                                 SubLogging(LogMode.Debug, "CheckXMLFileWorker", string.Format("End InsertCFData {0}-[{1}]", (dtEndTime - dtfirstTime).TotalMinutes, nRet));
 
@@ -1597,12 +1597,12 @@ namespace VCLogWebSDK
                                 }
                                 else if (nRet < 0)
                                 {
-                                    SubLogging(LogMode.Error, "CheckXMLFileWorker", string.Format("InsertCFData {0}|{1} Error", items[i].Name, strFile));
+                                    SubLogging(LogMode.Error, "CheckXMLFileWorker", string.Format("InsertCFData {0}|{1} Error", items[i].Name, strMsg));
                                 }
                             }
                             else
                             {
-                                SubLogging(LogMode.Error, "CheckXMLFileWorker", string.Format("Get XML File Error{0}", strFile));
+                                SubLogging(LogMode.Error, "CheckXMLFileWorker", string.Format("Get XML File Error{0}", strMsg));
                             }
                             Thread.Sleep(5);
                         }
