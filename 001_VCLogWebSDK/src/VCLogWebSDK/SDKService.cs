@@ -13,9 +13,9 @@ namespace VCLogWebSDK
     {       
         private LogOperator mLogOperator;
         private SDKServer mSDKServer;
-        private ServiceHost mServiceHost;
-        private ServiceHost mServiceHost2;
-        private ServiceHost mServiceHost3;
+        private ServiceHost mWebSDKHost;
+        private ServiceHost mVCLogServiceHost;
+        private ServiceHost mWebSDK3Host;
 
         /// <summary>
         /// Save the operation log
@@ -129,54 +129,54 @@ namespace VCLogWebSDK
                 WriteOperationLog(LogMode.Info, "CreateWebSDKService", string.Format("WebSDK service version\t{0}", version));
                 if (version == "1.0")
                 {
-                    if (mServiceHost2 != null)
+                    if (mVCLogServiceHost != null)
                     {
                         try
                         {
-                            mServiceHost2.Close();
+                            mVCLogServiceHost.Close();
                         }
                         catch
                         {
 
                         }
-                        mServiceHost2 = null;
+                        mVCLogServiceHost = null;
                     }
                     //Create WebSDK
-                    mServiceHost2 = new ServiceHost((typeof(VCLogService)));
-                    mServiceHost2.Open();
+                    mVCLogServiceHost = new ServiceHost(typeof(VCLogService));
+                    mVCLogServiceHost.Open();
                     
                 }
                 else if (version == "3.0")
                 {
-                    if (mServiceHost3 != null)
+                    if (mWebSDK3Host != null)
                     {
                         try
                         {
-                            mServiceHost3.Close();
+                            mWebSDK3Host.Close();
                         }
                         catch
                         {
                         }
 
-                        mServiceHost3 = null;
+                        mWebSDK3Host = null;
                     }
-                    mServiceHost3 = new ServiceHost(typeof(WebSDK3));
-                    mServiceHost3.Open();
+                    mWebSDK3Host = new ServiceHost(typeof(WebSDK3));
+                    mWebSDK3Host.Open();
                 }
                 else
                 {
-                    if (mServiceHost != null)
+                    if (mWebSDKHost != null)
                     {
                         try
                         {
-                            mServiceHost.Close();
-                            mServiceHost = null;
+                            mWebSDKHost.Close();
+                            mWebSDKHost = null;
                         }
                         catch { }
                     }
                     //Create WebSDK
-                    mServiceHost = new ServiceHost(typeof(WebSDK));
-                    mServiceHost.Open();
+                    mWebSDKHost = new ServiceHost(typeof(WebSDK));
+                    mWebSDKHost.Open();
                 }
 
                 WebSDK.Logging +=new Action<LogMode,string>(WebSDK_Logging);
@@ -231,33 +231,33 @@ namespace VCLogWebSDK
             SDKServer.SDKEvent -= WebSDK3.SDKServer_SDKEvent;
             try
             {
-                if (mServiceHost != null)
+                if (mWebSDKHost != null)
                 {
-                    mServiceHost.Close();
-                    mServiceHost = null;
+                    mWebSDKHost.Close();
+                    mWebSDKHost = null;
                     WriteOperationLog(LogMode.Info, "CloseWebSDKService", string.Format("WebSDK service closed."));
                 }
-                if (mServiceHost2 != null)
+                if (mVCLogServiceHost != null)
                 {
-                    mServiceHost2.Close();
-                    mServiceHost2 = null;
+                    mVCLogServiceHost.Close();
+                    mVCLogServiceHost = null;
                     WriteOperationLog(LogMode.Info, "CloseWebSDKService", string.Format("WebSDK service closed."));
                 }
-                if (mServiceHost3 != null)
+                if (mWebSDK3Host != null)
                 {
-                    mServiceHost3.Close();
-                    mServiceHost3 = null;
+                    mWebSDK3Host.Close();
+                    mWebSDK3Host = null;
                     WriteOperationLog(LogMode.Info, "CloseWebSDKService", string.Format("WebSDK service closed."));
                 }
             }
             catch (System.Exception ex)
             {
                 WriteOperationLog(LogMode.Error, "CloseWebSDKService", ex.Message);
-                foreach (ServiceHost host in new ServiceHost[] { mServiceHost, mServiceHost2, mServiceHost3 })
+                foreach (ServiceHost host in new ServiceHost[] { mWebSDKHost, mVCLogServiceHost, mWebSDK3Host })
                 {
                     if (host != null) host.Abort();
                 }
-                mServiceHost = mServiceHost2 = mServiceHost3 = null;
+                mWebSDKHost = mVCLogServiceHost = mWebSDK3Host = null;
             }
         }
 
