@@ -226,7 +226,7 @@ namespace VCLogWebSDK
 			try
 			{
 				//创建回调客户端
-				IWebSDKCallback callback = OperationContext.Current.GetCallbackChannel<IWebSDKCallback>();;
+				IWebSDKCallback callback = OperationContext.Current.GetCallbackChannel<IWebSDKCallback>();
 				//订阅SDK事件
 				mCallback = callback;
 				lock (WebSDKEventLocker)
